@@ -44,10 +44,8 @@ namespace ConsoleApp6
             // Congrats, you're not using wine
             Console.WriteLine("Congrats, you're not using wine");
             string Password;
-            string Password2;
-            // 35 characters, at least 15 of them non-alphanumeric; both variables hold the same
-            // string.
-            Password = Password2 = System.Web.Security.Membership.GeneratePassword(35,15);
+            // 35 characters, at least 15 of them non-alphanumeric.
+            Password = System.Web.Security.Membership.GeneratePassword(35,15);
            
             
             string MyDocPath = System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\New Folder";
@@ -84,7 +82,7 @@ namespace ConsoleApp6
             Console.WriteLine("Hipity Hopity Commies are Property. What is the password? : ");
             userPW = Console.ReadLine();
             // The comparison is exact and case-sensitive against the unencoded password.
-            if (userPW.ToString() == Password2)
+            if (userPW.ToString() == Password)
 
             {
                 Console.WriteLine("Congrats, here is the flag: DM Morgan the challenge number and how to solve it.");
