@@ -115,8 +115,7 @@ namespace ConsoleApp6
         {
             // A normal Windows session runs winlogon, so finding no such process is taken to mean
             // a Wine layer.
-            int L = System.Diagnostics.Process.GetProcessesByName("winlogon").Count();
-            return L == 0;
+            return System.Diagnostics.Process.GetProcessesByName("winlogon").Count() == 0;
         } //Detect wine
     }
 }
