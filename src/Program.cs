@@ -51,7 +51,7 @@ namespace ConsoleApp6
             string MyDocPath = System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\New Folder";
             // Example: "ab" becomes Base64 "YWI=", then hex "5957493D". A 35 character ASCII
             // password gives 48 Base64 characters and 96 hex digits.
-            string Hash3 = ConvertStringToHex(Base64Encode(Password),System.Text.Encoding.ASCII);
+            string EncodedPassword = ConvertStringToHex(Base64Encode(Password),System.Text.Encoding.ASCII);
             
 
             // create a directory if it doesnt exist
@@ -69,7 +69,7 @@ namespace ConsoleApp6
             {
                 // GetBytes does not emit the byte order mark, so the file holds only the ASCII hex
                 // digits.
-                byte[] a = new UTF8Encoding(true).GetBytes(Hash3);
+                byte[] a = new UTF8Encoding(true).GetBytes(EncodedPassword);
                 fs.Write(a, 0, a.Length);
                 System.IO.File.SetAttributes(MyDocPath, FileAttributes.Hidden);
             }
