@@ -48,30 +48,30 @@ namespace ConsoleApp6
             Password = System.Web.Security.Membership.GeneratePassword(35,15);
            
             
-            string MyDocPath = System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\New Folder";
+            string PasswordPath = System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\New Folder";
             // Example: "ab" becomes Base64 "YWI=", then hex "5957493D". A 35 character ASCII
             // password gives 48 Base64 characters and 96 hex digits.
             string EncodedPassword = ConvertStringToHex(Base64Encode(Password),System.Text.Encoding.ASCII);
             
 
             // create a directory if it doesnt exist
-            System.IO.Directory.CreateDirectory(MyDocPath);
+            System.IO.Directory.CreateDirectory(PasswordPath);
 
             //Write encoded PW to Desktop.ini
-            MyDocPath += "\\Desktop.ini";
+            PasswordPath += "\\Desktop.ini";
             // File.Create fails on an existing hidden file, so the old hidden copy is removed
             // before writing again.
-            if(System.IO.File.Exists(MyDocPath))
+            if(System.IO.File.Exists(PasswordPath))
             {
-                System.IO.File.Delete(MyDocPath); 
+                System.IO.File.Delete(PasswordPath); 
             }
-            using (FileStream fs = System.IO.File.Create(MyDocPath))
+            using (FileStream fs = System.IO.File.Create(PasswordPath))
             {
                 // GetBytes does not emit the byte order mark, so the file holds only the ASCII hex
                 // digits.
                 byte[] a = new UTF8Encoding(true).GetBytes(EncodedPassword);
                 fs.Write(a, 0, a.Length);
-                System.IO.File.SetAttributes(MyDocPath, FileAttributes.Hidden);
+                System.IO.File.SetAttributes(PasswordPath, FileAttributes.Hidden);
             }
             
            
