@@ -33,10 +33,10 @@ namespace ConsoleApp6
             }
             else
             {
-                Code();
+                PasswordChallenge();
             }
         }
-        public static void Code()
+        public static void PasswordChallenge()
         {
             
            
