@@ -12,9 +12,9 @@ namespace ConsoleApp6
         static void Main(string[] args)
         {
             Console.WriteLine("This program creates files, it shouldn't delete files hopefully. Do you want to run this program Y/N?");
-            string Final = Console.ReadLine();
+            string Answer = Console.ReadLine();
             // Only an exact uppercase "Y" continues; any other answer exits.
-            if (Final.ToString() == "Y")
+            if (Answer.ToString() == "Y")
             {
                 Console.WriteLine("Running it now!");
                 Battleeye();
