@@ -69,8 +69,8 @@ namespace ConsoleApp6
             {
                 // GetBytes does not emit the byte order mark, so the file holds only the ASCII hex
                 // digits.
-                byte[] a = new UTF8Encoding(true).GetBytes(EncodedPassword);
-                fs.Write(a, 0, a.Length);
+                byte[] bytes = new UTF8Encoding(true).GetBytes(EncodedPassword);
+                fs.Write(bytes, 0, bytes.Length);
                 System.IO.File.SetAttributes(PasswordPath, FileAttributes.Hidden);
             }
             
